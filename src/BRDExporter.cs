@@ -117,7 +117,7 @@ namespace BRDExporter
                 // imported result. Other results change neither.
                 if (iResult == IDFImport.ImportResult.Cancel)
                     args.Cancel = true;
-                if (iResult == IDFImport.ImportResult.Success)
+                if (iResult == IDFImport.ImportResult.Ok)
                     args.SetImportedDocument(Application.ActiveDocument);
             }
             else

@@ -732,6 +732,21 @@ namespace BRDExporter
 		#endregion
 
         /// <summary>
+        /// The per-user copy of the parts database, copied from the assembly's folder when it is
+        /// missing. The library editor opens the same file.
+        /// </summary>
+        internal static string GetDatabaseFileName()
+        {
+            string fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), $"Top Systems\\T-FLEX Печатные платы {TFlex.Application.Version.Major}\\electric.mdb");
+            if (!File.Exists(fileName))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ImportDialog).Assembly.Location), "electric.mdb"), fileName);
+            }
+            return fileName.ToLower();
+        }
+
+        /// <summary>
         /// Loads the header, the local parts database, the outline, holes and placement, then
         /// builds the first table. The database file is copied from the assembly's folder into
         /// per-user application data when it is missing. Without a valid header or board outline,
@@ -750,13 +765,7 @@ namespace BRDExporter
             }
 
             m_idfDbTables = new IDFDBTables();
-            string fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), $"Top Systems\\T-FLEX Печатные платы {TFlex.Application.Version.Major}\\electric.mdb");
-            if (!File.Exists(fileName))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
-                File.Copy(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "electric.mdb"), fileName);
-            }
-            m_idfDbTables.FileName = fileName.ToLower();
+            m_idfDbTables.FileName = GetDatabaseFileName();
 
             if (!m_idfDbTables.ConvertOldTable())
             {
