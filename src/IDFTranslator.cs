@@ -272,9 +272,8 @@ namespace BRDExporter
 
             //Обход внешнего очертания
             IDFOutlineNode[] nodesArr; ;
-            // A panel outline is also read up to ".END_BOARD_OUTLINE", so a panel section closed
-            // by its own end tag fails unless a board end tag follows later.
-            if (GetGeometryData(res, ".END_BOARD_OUTLINE", out nodesArr))
+            // Each outline section is read up to its own end tag.
+            if (GetGeometryData(res, idfh.FileType == FileTypes.PANEL_FILE ? ".END_PANEL_OUTLINE" : ".END_BOARD_OUTLINE", out nodesArr))
             {
                 
                 idfo.Nodes = nodesArr;
@@ -474,21 +473,26 @@ namespace BRDExporter
             int res;
             string sWrd;
 
-            //расположение
+            //Уточнить, владелца описания.
             res = FindNextWord(out sWrd);
-            // The second word after the tag is read as the route placement. No owner is read here.
+            // After the section tag comes the owner, and the routing layer comes on the next line,
+            // as in the keep-out header.
+            res = FindNextWord(out sWrd);
+            if (res == (int)IDFResults.EndOfFile)
+                return (false);
+            idfo.Owner = GetElementOwner(sWrd);
+
+            //далее должно содержаться нужное.
+            res = FindNextString();
+            if (res == (int)IDFResults.EndOfFile)
+                return (false);
+
+            //расположение
             res = FindNextWord(out sWrd);
             if (res == (int)IDFResults.EndOfFile)
                 return (false);
             idfo.RoutePlacement = GetPlacementType(sWrd);
 
-            //далее должно содержаться нужное.
-            res = FindNextString();
-            // Two line changes are made before the points. The first finishes the tag line and the
-            // second skips one whole line, which is taken to be the placement line. As a result, a
-            // placement word read above from the tag line would in fact be the owner.
-            if (res == (int)IDFResults.EndOfFile)
-                return (false);
             //далее должно содержаться нужное.
             res = FindNextString();
             if (res == (int)IDFResults.EndOfFile)

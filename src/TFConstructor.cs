@@ -239,7 +239,9 @@ namespace BRDExporter
                         else
                         {
                             nodeStartTmp = nodeEnd;
-                            nodeEnd = nodeStart;
+                            // A full circle ends on its own point on the circumference; any other
+                            // last segment closes back onto the contour's first point.
+                            nodeEnd = nodes[i].IncludeAngle == 360 ? new FreeNode(m_tfDoc, convertToMeters * nodes[i].x, convertToMeters * nodes[i].y) : nodeStart;
 
                             // After the last node there is nothing to start, so a new contour is
                             // opened only when a following node exists.
@@ -256,8 +258,8 @@ namespace BRDExporter
                         nodeEnd = nodeStart;
                     }
 
-                    //Получаем расстояние м/у точками
-                    double distanceR = GetDistance(nodeStartTmp, nodeEnd, convertToMeters);
+                    //Получаем расстояние м/у точками (узлы уже в единицах документа)
+                    double distanceR = GetDistance(nodeStartTmp, nodeEnd, 1);
 
                     // IncludeAngle 0 means a straight segment. A near-zero chord is also drawn as
                     // a line because an arc through two coincident points has no defined radius.
