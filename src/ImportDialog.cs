@@ -1095,7 +1095,9 @@ namespace BRDExporter
             Close();
 
             tfc.CreatePage();
-            if (groupBox3.Enabled)
+            // The library's electrical data was read, as groupBox3 shows; the group itself can't
+            // be asked here, since the progress dialog's modal loop disables this whole form.
+            if (m_idfElectrical.Nodes != null)
             {
                 tfc.CreateFragments(m_idfLibHeader, m_idfAsmTable, m_idfDbTables, m_idfElectrical);
             }

@@ -260,8 +260,17 @@ namespace TFlex.Model.Model3D
         public Fragment3D(string path, Document document) : base(document)
         {
             FilePath = path;
-            m_variables = Variable.ReadExternal(Application.LibraryConfigurations.Resolve(path)).ToList();
             Transformations = new TransformationGroupContainer();
+            try
+            {
+                m_variables = Variable.ReadExternal(Application.LibraryConfigurations.Resolve(path)).ToList();
+            }
+            catch
+            {
+                // A document that can't be read is not inserted.
+                document.Objects.Remove(this);
+                throw;
+            }
         }
 
         public string FilePath { get; private set; }
