@@ -1096,7 +1096,7 @@ namespace BRDExporter
 
             tfc.CreatePage();
             // The library's electrical data was read, as groupBox3 shows; the group itself can't
-            // be asked here, since the progress dialog's modal loop disables this whole form.
+            // be asked here, since under Mono the progress dialog's modal loop disables this form.
             if (m_idfElectrical.Nodes != null)
             {
                 tfc.CreateFragments(m_idfLibHeader, m_idfAsmTable, m_idfDbTables, m_idfElectrical);
