@@ -31,6 +31,9 @@ namespace BRDExporter.Tests
             {
                 Ui.Find<CheckBox>(dialog, "checkBox1").Checked = true;
                 Ui.Find<ListView>(dialog, "listView2").Items[1].Checked = false;
+                Ui.Find<ListView>(dialog, "listView1").Items[0].Selected = true;
+                Ui.Find<TextBox>(dialog, "textBox1").Text = Path.Combine(folder, "R.grb");
+                Ui.Find<TextBox>(dialog, "textBox2").Text = "1.2";
                 Ui.Press(dialog, "m_bImport");
             });
 
@@ -44,9 +47,10 @@ namespace BRDExporter.Tests
             Has(board, "CircleOutline Center=(35; 10) Radius=0.4 ");
             Assert.DoesNotContain(board, l => l.Contains("Center=(70; 20)"));
             Has(board, "ForwardLength=1.6 Reverse=True Material=\"0, 255, 0\"");
-            foreach (string part in new[] { "RC0805.grb", "LM358_D.grb" })
+            foreach (string part in new[] { "R.grb", "LM358_D.grb" })
                 Has(File.ReadAllLines(Path.Combine(folder, part)), "Variable Value=0 External=True Hidden=True Name=\"legacySymmetry\"");
-            Has(board, "RC0805.grb\" IncludeInNewBom=SelfAndChildren Transformations=[{move X -32.5; move Y -10}, {turn Z 0}, {}]");
+            Has(File.ReadAllLines(Path.Combine(folder, "R.grb")), "ForwardLength=1.2 Reverse=False Material=\"0, 0, 255\"");
+            Has(board, "/R.grb\" IncludeInNewBom=SelfAndChildren Transformations=[{move X -32.5; move Y -10}, {turn Z 0}, {}]");
             Has(board, "LM358_D.grb\" IncludeInNewBom=SelfAndChildren Transformations=[{move X -60; move Y -25; move Z -1.6}, " +
                 "{map [[-1, 0, 0, 0], [0, 1, 0, 0], [0, 0, -1, 0], [0, 0, 0, 1]]; turn Z 90}, {}]");
             Has(board, TFConstructor.PositionDesignationGuid + "=R1");
