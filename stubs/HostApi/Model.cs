@@ -17,8 +17,6 @@ namespace TFlex.Model
         internal readonly List<ModelObject> Objects = new List<ModelObject>();
         private List<ProductStructure> m_structures = new List<ProductStructure>();
 
-        public bool IsClosed { get; private set; }
-
         public void BeginChanges(string name)
         {
         }
@@ -61,7 +59,6 @@ namespace TFlex.Model
 
         public void Close()
         {
-            IsClosed = true;
             Application.Close(this);
         }
     }

@@ -281,7 +281,7 @@ namespace TFlex.Model.Model3D
 
         public string SourceLCSName
         {
-            get { return Path.GetFileNameWithoutExtension(FilePath) + " LCS"; }
+            get { return Path.GetFileNameWithoutExtension(Application.LibraryConfigurations.Resolve(FilePath)) + " LCS"; }
         }
 
         public IEnumerable<FragmentVariableValue> GetVariables()
