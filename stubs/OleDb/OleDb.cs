@@ -13,10 +13,6 @@ namespace System.Data.OleDb
     {
         internal SqliteConnection m_connection;
 
-        public OleDbConnection()
-        {
-        }
-
         public OleDbConnection(string connectionString)
         {
             ConnectionString = connectionString;
