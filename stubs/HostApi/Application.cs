@@ -150,8 +150,6 @@ namespace TFlex
 
     public abstract class Plugin
     {
-        internal readonly Dictionary<int, string> Commands = new Dictionary<int, string>();
-
         protected Plugin(PluginFactory factory)
         {
         }
@@ -178,7 +176,6 @@ namespace TFlex
 
         protected void RegisterCommand(int id, string name, object icon, object toolbarIcon)
         {
-            Commands[id] = name;
         }
     }
 
@@ -207,7 +204,6 @@ namespace TFlex
         {
             public string Caption;
             public Menu Menu;
-            public InsertMenuPosition Position;
             public Plugin Plugin;
         }
 
@@ -215,7 +211,7 @@ namespace TFlex
 
         public void InsertPluginSubMenu(string caption, Menu menu, InsertMenuPosition position, Plugin plugin)
         {
-            SubMenus.Add(new SubMenu { Caption = caption, Menu = menu, Position = position, Plugin = plugin });
+            SubMenus.Add(new SubMenu { Caption = caption, Menu = menu, Plugin = plugin });
         }
     }
 
