@@ -39,12 +39,18 @@ namespace BRDExporter
                 // On success OpenFileStream sets sFileName to the chosen path, which is later
                 // passed to the dialog.
                 if (!OpenFileStream(out sFileName))
+                {
+                    m_fStream?.Close();
                     return ImportResult.Error;
+                }
             }
             else
             {
                 if (!OpenFileStreamEx(sFileName))
+                {
+                    m_fStream?.Close();
                     return ImportResult.Error;
+                }
             }
 
             // Both readers are reopened with the chosen encoding before any text is read, so the
@@ -305,7 +311,9 @@ namespace BRDExporter
             string p = stream.ReadToEnd();
             System.Text.Encoding winRus = System.Text.Encoding.UTF8;
 
-            if (p.IndexOf('©') != -1)
+            // Bytes that are not UTF-8 read as the replacement character: the file is in the
+            // system code page.
+            if (p.IndexOf('\uFFFD') != -1)
             {
                 winRus = System.Text.Encoding.Default;
             }

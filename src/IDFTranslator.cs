@@ -545,9 +545,7 @@ namespace BRDExporter
                     idfdh.Nodes = (IDFDrilledHoleNode[])nodesArr.ToArray(typeof(IDFDrilledHoleNode));
                     return true;
                 }
-                // With && this guard never triggers, so a blank line gives a null word, which
-                // String2Double turns into a zero diameter.
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                     )
                     return (false);
@@ -555,7 +553,7 @@ namespace BRDExporter
                 holePoint.Diameter = String2Double(sWrd);
 
                 res = FindNextWord(out sWrd);
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                 )
                     return (false);
@@ -563,7 +561,7 @@ namespace BRDExporter
                 holePoint.x = String2Double(sWrd);
 
                 res = FindNextWord(out sWrd);
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                     )
                     return (false);
@@ -571,7 +569,7 @@ namespace BRDExporter
                 holePoint.y = String2Double(sWrd);
 
                 res = FindNextWord(out sWrd);
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                 )
                     return (false);
@@ -585,7 +583,7 @@ namespace BRDExporter
                     holePoint.PlatingStyle = PlatingStyle.Unknown;
 
                 res = FindNextWord(out sWrd);
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                 )
                     return (false);
@@ -605,7 +603,7 @@ namespace BRDExporter
                 }
 
                 res = FindNextWord(out sWrd);
-                if (res == (int)IDFResults.EndOfFile &&
+                if (res == (int)IDFResults.EndOfFile ||
                     res == (int)IDFResults.EndOfString // проверим наличия слова в строке на пустые заметки 
                 )
                     return (false);
@@ -1128,9 +1126,7 @@ namespace BRDExporter
             }
 
             sRet = new String(tmp);
-            // This call's return value is not stored, so sRet keeps any quote characters that lie
-            // inside the word.
-            sRet.Replace("\"", "");
+            sRet = sRet.Replace("\"", "");
 
             // Callers compare the result only against EndOfFile and EndOfString. Any non-negative
             // position counts as a word that was read.
