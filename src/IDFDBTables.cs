@@ -130,6 +130,7 @@ namespace BRDExporter
 					MessageBox.Show(Strings.IDS_ERROR_NewDBVersion,
 					Strings.IDS_Database, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
 				{
+					myConnection.Close();
 					return false;
 				}
 			}
@@ -239,10 +240,6 @@ namespace BRDExporter
 				if (File.Exists(settingsFilePath))
 				{
                     conStr = File.ReadAllText(settingsFilePath);
-				}
-				else
-				{
-                    MessageBox.Show("Not found file");
 				}
 			}
 			catch(Exception e)
@@ -554,11 +551,10 @@ namespace BRDExporter
 			myCommand.CommandText = "DELETE FROM Components WHERE PartName = ?";
 			myCommand.Parameters.AddWithValue("@PartName", idfdbc.PartName ?? string.Empty);
 			myCommand.ExecuteNonQuery();
-			// Here a missing "Electric" library makes ToLower throw, because this method has no
-			// try block like AddNewComponent.
-			string sPath = GetLibraryPath("Electric").ToLower();
+			// Without an "Electric" library the path is stored unchanged, as AddNewComponent does.
+			string sPath = GetLibraryPath("Electric")?.ToLower();
 			string sTmpPath = idfdbc.Path.ToLower();
-			int iPos = sTmpPath.IndexOf(sPath);
+			int iPos = sPath == null ? -1 : sTmpPath.IndexOf(sPath);
 			if (iPos != -1)
 			{	
 				sTmpPath = idfdbc.Path.Remove(iPos, sPath.Length);

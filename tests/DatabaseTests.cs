@@ -31,10 +31,31 @@ namespace BRDExporter.Tests
             database.ReplaceComponent(new IDFDBComponent { PartName = "RC0805", CaseName = "R", Path = Env.Electric + "rc.grb", Configuration = "Big" });
             Assert.True(database.ReadAllComponents());
             Assert.Equal(new[] { "RC0805", "R", "<Electric>rc.grb", "Big" }, Row(Assert.Single(database.Nodes)));
+            // Without the "Electric" library the row is replaced with its path as given.
+            Env.WithoutLibraries(() => database.ReplaceComponent(new IDFDBComponent { PartName = "RC0805", CaseName = "R", Path = Env.Electric + "rc.grb", Configuration = "Big" }));
+            database.ReadAllComponents();
+            Assert.Equal(new[] { "RC0805", "R", Env.Electric + "rc.grb", "Big" }, Row(Assert.Single(database.Nodes)));
 
             database.DeleteComponent(new IDFDBComponent { PartName = "RC0805" });
             database.ReadAllComponents();
             Assert.Empty(database.Nodes);
+        }
+
+        [Fact]
+        public void WithoutTheSettingsFileTheDefaultConnectionServesSilently()
+        {
+            IDFDBTables database = Env.Database();
+            string settings = Path.Combine(Path.GetDirectoryName(typeof(IDFDBTables).Assembly.Location), "Settings.txt");
+            File.Move(settings, settings + ".off");
+            try
+            {
+                // The answer to any message box is left over when none is shown.
+                Assert.Equal(1, Ui.Answer(() => Assert.True(database.ReadAllComponents()), new[] { Ui.Message("") }));
+            }
+            finally
+            {
+                File.Move(settings + ".off", settings);
+            }
         }
 
         [Fact]

@@ -26,6 +26,22 @@ namespace BRDExporter.Tests
         }
 
         /// <summary>
+        /// Runs the action while the host names no libraries.
+        /// </summary>
+        public static void WithoutLibraries(Action action)
+        {
+            Environment.SetEnvironmentVariable(TFlex.Application.LibrariesSetting, null);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(TFlex.Application.LibrariesSetting, "Electric=" + Electric);
+            }
+        }
+
+        /// <summary>
         /// Copies the tests' data files into a new folder and gives that folder.
         /// </summary>
         public static string Data(params string[] names)

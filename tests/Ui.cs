@@ -51,7 +51,10 @@ namespace BRDExporter.Tests
             Assert.Equal(0, left);
         }
 
-        private static int Answer(Action job, Func<Form, bool>[] answers)
+        /// <summary>
+        /// Runs the job while the answers are given in turn, and tells how many were not needed.
+        /// </summary>
+        public static int Answer(Action job, Func<Form, bool>[] answers)
         {
             var steps = new Queue<Func<Form, bool>>(answers);
             var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
