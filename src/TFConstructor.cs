@@ -283,18 +283,18 @@ namespace BRDExporter
                         {
                             // A half circle has its chord equal to the diameter, so the radius is
                             // half the distance. The sign of the angle picks the side by swapping
-                            // the endpoint order.
+                            // the endpoint order, as for the other arcs.
                             if (Math.Abs(nodes[i].IncludeAngle) == 180)
                             {
                                 //Полукруг
                                 radius = distanceR / 2.0;
                                 if (nodes[i].IncludeAngle == 180)
                                 {
-                                    obj = new TFlex.Model.Model2D.TwoPointArcOutline(m_tfDoc, nodeEnd, nodeStartTmp, radius);
+                                    obj = new TFlex.Model.Model2D.TwoPointArcOutline(m_tfDoc, nodeStartTmp, nodeEnd, radius);
                                 }
                                 else
                                 {
-                                    obj = new TFlex.Model.Model2D.TwoPointArcOutline(m_tfDoc, nodeStartTmp, nodeEnd, radius);
+                                    obj = new TFlex.Model.Model2D.TwoPointArcOutline(m_tfDoc, nodeEnd, nodeStartTmp, radius);
                                 }
 
                                 obj.Page = workplane.Page;
@@ -587,15 +587,16 @@ namespace BRDExporter
         private void CreatePlaceKeepoutRegion(IDFHeader idfh, IDFPlaceKeepout idfo, Layer placeKeepoutLayer, int turquoiseColorIndex,
             Workplane workplane)
         {
+            // The outlines are drawn first, so that the profile has a contour to take.
+            if (!DrawOutlines(idfh, idfo.Nodes, workplane))
+                return;
+
             SketchProfile resultSketchProfile = CreateSketchProfile(workplane, placeKeepoutLayer);
             // The sketch profile is hidden so only the extruded keep-out body shows.
             resultSketchProfile.VisibleInScene = false;
 
             // A profile with no closed contour yields no keep-out body on this workplane.
             if (resultSketchProfile.Geometry.SheetContour == null)
-                return;
-
-            if (!DrawOutlines(idfh, idfo.Nodes, workplane))
                 return;
 
             double sectionHeight = GetPlaceKeepoutExtrHeight(workplane, idfo.Thickness);
@@ -607,7 +608,7 @@ namespace BRDExporter
             resultExtrusion.Color = new Parameter(turquoiseColorIndex);
             resultExtrusion.Name = String.Format("{0}. {1}", workplane.Name, Strings.IDS_PlaceKeepoutBodyName);
 
-            SetMaterialParamsPlaceKeepoutRegion(resultExtrusion, sectionHeight);
+            SetMaterialParamsPlaceKeepoutRegion(resultExtrusion, idfo.Thickness);
         }
 
         /// <summary>
@@ -1728,7 +1729,7 @@ namespace BRDExporter
             xMax = xMin = node.x;
             yMax = yMin = node.y;
 
-            diameter = 0;
+            diameter = node.Diameter;
             for (int i = 1; i < pHoles.Count; i++)
             {
                 node = (IDFDrilledHoleNode)pHoles[i];
@@ -2078,7 +2079,7 @@ namespace BRDExporter
             x = y = 0;
             angle = 0;
             //Находим element
-            if (!idfat.FindNode(idfpn.PartNumber, out element, bPartName))
+            if (!idfat.FindNode(bPartName ? idfpn.PartNumber : idfpn.PackageName, out element, bPartName))
                 return false;
 
             //Есть ли в библиотеке

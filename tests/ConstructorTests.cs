@@ -36,14 +36,16 @@ namespace BRDExporter.Tests
         }
 
         [Fact]
-        public void ArcsInThouAreScaledOnce()
+        public void ArcsInThouAreScaledOnceAndRunFromStartToEnd()
         {
-            // A 90° arc over a 1000 thou (25.4 mm) chord has the radius 25.4 / (2 sin 45°).
+            // A 90° arc over a 1000 thou (25.4 mm) chord has the radius 25.4 / (2 sin 45°); a
+            // positive half circle runs from its start to its end as well.
             string[] listing = DrawOutline(UnitsDefenition.Mills,
-                Node(0, 0, 0), Node(0, 1000, 0, 90), Node(0, 1000, 1000), Node(0, 0, 0),
+                Node(0, 0, 0), Node(0, 1000, 0, 90), Node(0, 1000, 1000), Node(0, 0, 1000), Node(0, 0, 0, 180),
                 Node(1, 500, 500), Node(1, 600, 500, 360));
 
             Assert.Contains(listing, l => l.EndsWith("TwoPointArcOutline Start=(0; 0) End=(25.4; 0) Radius=-17.960512 Page=#3"));
+            Assert.Contains(listing, l => l.EndsWith("TwoPointArcOutline Start=(0; 25.4) End=(0; 0) Radius=12.7 Page=#3"));
             Assert.Contains(listing, l => l.EndsWith("CircleOutline Center=(12.7; 12.7) Radius=2.54 Page=#3"));
         }
     }
