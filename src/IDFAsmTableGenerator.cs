@@ -95,7 +95,7 @@ namespace BRDExporter
 			{	
 				searchdlg = new SearchDlg();
 				searchdlg.Show();
-				if (idfat != null)
+				if (idfat != null && idfat.Nodes != null)
 				{
 					searchdlg.ProgressBar.Minimum = 0;
 					searchdlg.ProgressBar.Maximum = idfat.Nodes.Length;
@@ -104,12 +104,13 @@ namespace BRDExporter
 				else
 				{
 					searchdlg.ProgressBar.Minimum = 0;
-					searchdlg.ProgressBar.Maximum = m_idfPlacement.Nodes.Length;
+					searchdlg.ProgressBar.Maximum = m_idfPlacement.Nodes == null ? 0 : m_idfPlacement.Nodes.Length;
 					searchdlg.ProgressBar.Value = 0;
 				}
 			}
 
-			if (idfat == null)
+			// A table built from a placement with no nodes has none either, and is built anew.
+			if (idfat == null || idfat.Nodes == null)
 			{
 				idfat = new IDFAssemblageTable();
 			}
@@ -180,7 +181,9 @@ namespace BRDExporter
 						sFilePatern = sFilePatern.Replace(@"/", "_");
 						sFilePatern = sFilePatern.Replace(@"\", "_");                               //Replace \ and / in TCE name to _
 
-						string[] FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); 
+						string[] FileList = new string[0];
+						// A folder that is missing, or a name that is no search pattern, finds no file.
+						try { FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); } catch { }
 						if (FileList.Length != 0)
 						{
 
@@ -320,7 +323,9 @@ namespace BRDExporter
 							sFilePatern = sFilePatern.Replace(@"/", "_");
 							sFilePatern = sFilePatern.Replace(@"\", "_");                               //Replace \ and / in TCE name to _
 
-							string[] FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); 
+							string[] FileList = new string[0];
+							// A folder that is missing, or a name that is no search pattern, finds no file.
+							try { FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); } catch { }
 							if (FileList.Length != 0)
 							{
 								idfae.IsLibFounded = false;

@@ -209,6 +209,7 @@ namespace BRDExporter
                     listView1.Items[i].Selected = nSelection[i];
                 }
             }
+            listView1.ResumeLayout();
             bListChange = false;
             bIsListRedraw = false;
         }
@@ -900,6 +901,8 @@ namespace BRDExporter
             else
             {
                 radioButton2.Checked = true;
+                // The first button was not checked, so its handler did not run.
+                radioButton1_CheckedChanged(radioButton1, EventArgs.Empty);
             }
 
             if (PlacementCheck.Enabled && PlacementCheck.Checked)
@@ -1062,6 +1065,17 @@ namespace BRDExporter
             if (checkBox5.Checked == true)
             {
                 nMax++;
+            }
+            // The choices kept for the next opening, where this board could offer them.
+            if (PlacementCheck.Enabled)
+                bCreateElements = PlacementCheck.Checked;
+            if (listView2.Enabled)
+            {
+                bDrill1 = listView2.Items[0].Checked;
+                bDrill2 = listView2.Items[1].Checked;
+                bDrill3 = listView2.Items[2].Checked;
+                bDrill4 = listView2.Items[3].Checked;
+                bDrill5 = listView2.Items[4].Checked;
             }
             if (checkBox7.Checked == true)
             {
@@ -1449,9 +1463,8 @@ namespace BRDExporter
                 textBox2.Text = "";
             }
             string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            // Unlike the folder and library handlers, this calls Remove on the library path
-            // without first checking it for null or empty.
-            string sPath = (checkBox4.Checked == true) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            // Without the library the output folder serves, as in the folder and library handlers.
+            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
             
             m_idfGenerator.CreateAsmTable(
                 sPath,
@@ -1483,7 +1496,7 @@ namespace BRDExporter
             textBox2.Text = "";
 
             string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            string sPath = (checkBox4.Checked == true) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
             m_idfGenerator.CreateAsmTable(
                 sPath,
                 checkBox6.Checked,
@@ -1515,7 +1528,7 @@ namespace BRDExporter
         {
             bPartName = radioButton1.Checked;
             string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            string sPath = (checkBox4.Checked == true) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
             
             // Построение AsmTable
             m_idfAsmTable = null;
@@ -1528,12 +1541,11 @@ namespace BRDExporter
                 m_idfDbTables, 
                 radioButton1.Checked);
 
+            // Set before the rebuild, so SetListView skips restoring the selection by index,
+            // which may not match the new rows.
+            bListChange = true;
             listView1.Clear();
             SetListView();
-
-            // Set after the rebuild, so the next SetListView skips restoring the selection by
-            // index, which may not match the new rows.
-            bListChange = true;
         }
 
         private void textBox2_TextChanged(object sender, System.EventArgs e)
@@ -1551,9 +1563,10 @@ namespace BRDExporter
             for (int i = 0; i < listView1.SelectedItems.Count; i++)
             {
                 IDFElectricalNode node;
-                // The node is looked up by the first column's text. In case-name mode that text is
-                // a case name, not a part name.
-                m_idfElectrical.FindNode(listView1.SelectedItems[i].Text, out node);
+                IDFAssemblageElement element;
+                // The first column's text is a part or a case name, as the row's table node tells.
+                m_idfAsmTable.FindNode(listView1.SelectedItems[i].Text, out element, radioButton1.Checked);
+                m_idfElectrical.FindNode(element.PartName, out node);
                 if (node != null)
                 {
                     try

@@ -85,6 +85,31 @@ namespace BRDExporter.Tests
         }
 
         [Fact]
+        public void AddToLibraryWithoutTheLibraryKeepsThePartsInTheOutputFolder()
+        {
+            string folder = Env.Data("board.emn", "board.emp");
+            ImportDialog dialog = Dialog(folder);
+            Env.WithoutLibraries(() => Ui.Show(dialog, () =>
+            {
+                CheckBox addToLibrary = Ui.Find<CheckBox>(dialog, "checkBox4"), generate = Ui.Find<CheckBox>(dialog, "checkBox3"),
+                    searchFolder = Ui.Find<CheckBox>(dialog, "checkBox6"), searchLibrary = Ui.Find<CheckBox>(dialog, "checkBox2");
+                addToLibrary.Checked = true;
+                generate.Checked = false;
+                generate.Checked = true;
+                searchFolder.Checked = true;
+                Ui.Find<RadioButton>(dialog, "radioButton2").Checked = true;
+                Assert.Equal(Path.Combine(folder, "RES_0805.grb"), Ui.Find<ListView>(dialog, "listView1").Items[0].SubItems[1].Text);
+
+                // The choices that the dialog keeps go back to those that the other tests start from.
+                addToLibrary.Checked = false;
+                searchLibrary.Checked = false;
+                searchFolder.Checked = false;
+                Ui.Find<RadioButton>(dialog, "radioButton1").Checked = true;
+            },
+            Ui.Message(Strings.IDS_NotFindElConfig), Ui.Message(Strings.IDS_NotFindElConfig), Ui.Message(Strings.IDS_NotFindElConfig)));
+        }
+
+        [Fact]
         public void AsmTableTakesEachPartFromDatabaseFolderOrGeneration()
         {
             string folder = Env.Data("board.emn", "board.emp");
@@ -110,6 +135,13 @@ namespace BRDExporter.Tests
             Assert.True(table.Nodes[0].IsGenerated && !table.Nodes[0].IsLibFounded);
             Assert.Equal(Path.Combine(folder, "RC0805.grb"), table.Nodes[0].Path);
             Assert.True(table.Nodes[1].IsFounded);
+
+            // A placement with no parts gives a table with none, as often as it is asked for.
+            IDFAssemblageTable none = null;
+            var empty = new IDFAsmTableGenerator { Placement = new IDFPlacement(), Electrical = electrical };
+            Assert.True(empty.CreateAsmTable(folder, true, true, true, ref none, database, true));
+            Assert.True(empty.CreateAsmTable(folder, true, true, true, ref none, database, true));
+            Assert.Null(none.Nodes);
         }
 
         class Labels : TFConstructor
