@@ -1066,7 +1066,8 @@ namespace BRDExporter
             {
                 nMax++;
             }
-            // The choices kept for the next opening, where this board could offer them.
+            // Kept for the next opening like the other choices; a box that this board could not
+            // offer keeps the earlier choice.
             if (PlacementCheck.Enabled)
                 bCreateElements = PlacementCheck.Checked;
             if (listView2.Enabled)
