@@ -30,6 +30,7 @@ namespace BRDExporter.Tests
         /// </summary>
         public static void WithoutLibraries(Action action)
         {
+            string libraries = Environment.GetEnvironmentVariable(TFlex.Application.LibrariesSetting);
             Environment.SetEnvironmentVariable(TFlex.Application.LibrariesSetting, null);
             try
             {
@@ -37,7 +38,7 @@ namespace BRDExporter.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable(TFlex.Application.LibrariesSetting, "Electric=" + Electric);
+                Environment.SetEnvironmentVariable(TFlex.Application.LibrariesSetting, libraries);
             }
         }
 
