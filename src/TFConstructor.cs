@@ -967,7 +967,7 @@ namespace BRDExporter
                     atomar_transform.AddMoveTransf(TransformationCoordinate.Y, -convertToMeter * currentFile.y);
 
                     // Bottom-side parts are dropped by the board thickness because the board body
-                    // is extruded downward from the XOY plane (Reverse at 742).
+                    // is extruded downward from the XOY plane (Reverse in CompleteOutlineDrawing).
                     if (currentFile.BoardSide == BoardSide.Bottom)
                     {
                         //Перемещение по оси OZ
@@ -1269,8 +1269,8 @@ namespace BRDExporter
 
             //Нужно для использования в модуле Получить 3D-модели
             var varls = m_doc.GetVariables();
-            // Name and description variables are made external so values assigned at 863 and 870
-            // can reach the fragment.
+            // Name and description variables are made external so the values DrawPlacement
+            // assigns can reach the fragment.
             Variable nameVar = varls.Where(v => v.Name == Strings.IDS_NameVarName).FirstOrDefault();
             if (nameVar != null)
             {
@@ -1494,7 +1494,7 @@ namespace BRDExporter
                         if (idfp.Nodes[i].Reference == ReferenceDesignator.Reference)
                         {
                             // Bottom-side labels go on the mirrored plane. Its X axis is reversed
-                            // by the 180° turn, so X is negated at 1378.
+                            // by the 180° turn, so X is negated below.
                             tf_page = idfp.Nodes[i].BoardSide == BoardSide.Top ?
                                 m_tfWorkPlane.Page : tfMirror.Page;
                             // Label position is tried in order: the placed 3D part, the electrical
