@@ -234,8 +234,8 @@ namespace BRDExporter
 			// settings file is located in the same directory as this library
 			try
             {
-				var settingsFileName = GetConStrDirectory();
-				string settingsFilePath = string.Format(@"{0}\Settings.txt", settingsFileName);
+				var settingsDirectory = GetConStrDirectory();
+				string settingsFilePath = string.Format(@"{0}\Settings.txt", settingsDirectory);
 
 				if (File.Exists(settingsFilePath))
 				{

@@ -18,7 +18,7 @@ namespace BRDExporter
 
         StreamReader m_fStream;
         StreamReader m_fLibrary;
-        IDFTranslator m_ifdt;
+        IDFTranslator m_idft;
         ImportDialog m_impDlg;
 
         public IDFImport()
@@ -68,9 +68,9 @@ namespace BRDExporter
             m_fStream.Close();
             m_fLibrary.Close();
 
-            m_ifdt = new IDFTranslator(stream, library);
+            m_idft = new IDFTranslator(stream, library);
 
-            m_impDlg.Translator = m_ifdt;
+            m_impDlg.Translator = m_idft;
             m_impDlg.Generator = new IDFAsmTableGenerator();
             m_impDlg.FileNameEx = sFileName;
 
@@ -445,27 +445,27 @@ namespace BRDExporter
     /// </summary>
     public class IDFOutlineNode
     {
-        int m_nLookLabel;
+        int m_nLoopLabel;
         double m_fX, m_fY;
         double m_fIncludeAngle;
 
         public IDFOutlineNode()
         {
-            m_nLookLabel = 0;
+            m_nLoopLabel = 0;
             m_fX = 0;
             m_fY = 0;
             m_fIncludeAngle = 0;
         }
 
-        public virtual int LookLabel
+        public virtual int LoopLabel
         {
             get
             {
-                return m_nLookLabel;
+                return m_nLoopLabel;
             }
             set
             {
-                m_nLookLabel = value;
+                m_nLoopLabel = value;
             }
         }
 

@@ -347,7 +347,7 @@ namespace BRDExporter
                     return (false);
                 }
                 //Индекс метки.
-                nodePoint.LookLabel = int.Parse(sWrd);
+                nodePoint.LoopLabel = int.Parse(sWrd);
 
                 res = FindNextWord(out sWrd);
                 if (res == (int)IDFResults.EndOfFile ||
@@ -707,11 +707,11 @@ namespace BRDExporter
                     )
                     return (false);
 
-                string res1;
+                string sPartNumber;
                 // The part number is sanitised so that it can be used as a body file name.
                 // Placement and electrical entries are then matched by this cleaned name.
-                PrepareFileName(sWrd, out res1);
-                placePoint.PartNumber = res1;
+                PrepareFileName(sWrd, out sPartNumber);
+                placePoint.PartNumber = sPartNumber;
 
                 res = FindNextWord(out sWrd);
                 if (res == (int)IDFResults.EndOfFile)
@@ -862,9 +862,9 @@ namespace BRDExporter
                     return (false);
 
 
-                string res1;
-                PrepareFileName(sWrd, out res1);
-                surface.PartNumber = res1;
+                string sPartNumber;
+                PrepareFileName(sWrd, out sPartNumber);
+                surface.PartNumber = sPartNumber;
 
                 res = FindNextWord(out sWrd);
                 if (res == (int)IDFResults.EndOfFile ||
@@ -916,7 +916,7 @@ namespace BRDExporter
                     }
 
                     //Индекс метки.
-                    nodePoint.LookLabel = int.Parse(sWrd);
+                    nodePoint.LoopLabel = int.Parse(sWrd);
 
                     res = FindNextWord(out sWrd);
                     if (res == (int)IDFResults.EndOfFile ||
@@ -1020,7 +1020,7 @@ namespace BRDExporter
             int nLast; int ic;
             bool bSymbolFlag = false;
             bool bSpaceFlag = false;
-            bool bQaoteFlag = false;
+            bool bQuoteFlag = false;
             // The cursor m_nPos always points at the last character consumed, never the next one.
             // That is why every read here pre-increments (++m_nPos) before indexing. A cursor at
             // Length - 1 therefore has nothing left to read.
@@ -1055,11 +1055,11 @@ namespace BRDExporter
                     if (ic == '"')
                     {
                         // bSpaceFlag is toggled at each quote, so it means "inside quotes".
-                        // bQaoteFlag records that the word contained a quote at all, and that
+                        // bQuoteFlag records that the word contained a quote at all, and that
                         // switches the copy below to the form that drops the first and last
                         // character.
                         bSpaceFlag = !bSpaceFlag;
-                        bQaoteFlag = true;
+                        bQuoteFlag = true;
                     }
 
                     if ((ic == '\n') || (ic == '\r'))
@@ -1101,7 +1101,7 @@ namespace BRDExporter
             ic = 0;
             char[] tmp;
 
-            if (!bQaoteFlag)
+            if (!bQuoteFlag)
             {
                 // Here is a worked example. Suppose the text is "xx AB " with the cursor at 1. The
                 // leading space moves nBeginPos to 2, and the space at index 5 stops the scan, so

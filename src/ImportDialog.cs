@@ -181,13 +181,13 @@ namespace BRDExporter
                             {
                                 // Height is shown in millimetres. Any units other than millimetres
                                 // are treated as mils and scaled by 0.0254, so 100 becomes 2.54.
-                                double d_Heigh = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
-                                listView1.Items.Add(new System.Windows.Forms.ListViewItem(new string[] { m_idfAsmTable.Nodes[i].PartName, m_idfAsmTable.Nodes[i].Path, d_Heigh.ToString() })); 
+                                double dHeight = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
+                                listView1.Items.Add(new System.Windows.Forms.ListViewItem(new string[] { m_idfAsmTable.Nodes[i].PartName, m_idfAsmTable.Nodes[i].Path, dHeight.ToString() })); 
                             }
                             else
                             {
-                                double d_Heigh = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
-                                listView1.Items.Add(new System.Windows.Forms.ListViewItem(new string[] { m_idfAsmTable.Nodes[i].CaseName, m_idfAsmTable.Nodes[i].Path, d_Heigh.ToString() }));
+                                double dHeight = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
+                                listView1.Items.Add(new System.Windows.Forms.ListViewItem(new string[] { m_idfAsmTable.Nodes[i].CaseName, m_idfAsmTable.Nodes[i].Path, dHeight.ToString() }));
                             }
                         }
                         else
@@ -1363,9 +1363,9 @@ namespace BRDExporter
                             {
                                 textBox1.Enabled = true;
                                 textBox1.Text = m_idfAsmTable.Nodes[i].Path;
-                                double d_Heigh = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
+                                double dHeight = (node.Units == UnitsDefenition.Millimeters ? 1 : 0.0254) * node.Height;
                                 textBox2.Enabled = true;
-                                textBox2.Text = d_Heigh.ToString();
+                                textBox2.Text = dHeight.ToString();
                                 label7.Text = Strings.IDS_MM;
                                 checkBox4.Enabled = true;
                             }

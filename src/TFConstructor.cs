@@ -117,8 +117,8 @@ namespace BRDExporter
         private double ConvertMmToMeter(double value)
         {
             // Multiplies by 0.001. Callers apply it to values already scaled by convertToMeters.
-            double eps = 0.001;
-            return value * eps;
+            double metersPerMillimeter = 0.001;
+            return value * metersPerMillimeter;
         }
 
         /// <summary>
@@ -176,9 +176,9 @@ namespace BRDExporter
 
             Object2D obj = null;
 
-            // The LookLabel of the first node identifies the first contour. A change of LookLabel
+            // The LoopLabel of the first node identifies the first contour. A change of LoopLabel
             // between nodes splits the node list into separate closed contours.
-            int layer = nodes[0].LookLabel;
+            int layer = nodes[0].LoopLabel;
 
             // Признак того, что идет контур нового слоя
             bool firstContourElement = true;
@@ -216,9 +216,9 @@ namespace BRDExporter
                             continue;
 
                         // The contour continues only while the next node carries the same
-                        // LookLabel. Otherwise the segment closes back to nodeStart, and the next
+                        // LoopLabel. Otherwise the segment closes back to nodeStart, and the next
                         // node starts a new contour.
-                        if (i + 1 < nodes.Length && nodes[i + 1].LookLabel == layer)
+                        if (i + 1 < nodes.Length && nodes[i + 1].LoopLabel == layer)
                         {
                             nodeStartTmp = nodeEnd;
 
@@ -248,7 +248,7 @@ namespace BRDExporter
                             if (i + 1 < nodes.Length)
                             {
                                 firstContourElement = true;
-                                layer = nodes[i + 1].LookLabel;
+                                layer = nodes[i + 1].LoopLabel;
                             }
                         }
                     }
@@ -754,8 +754,8 @@ namespace BRDExporter
                     centerPoint.Y = convertToMeter * idfdh.Nodes[i].y;
 
                     // The radius is half the diameter, in scaled units.
-                    var obj2 = new CircleOutline(m_tfDoc, centerPoint, convertToMeter * idfdh.Nodes[i].Diameter / 2);
-                    obj2.Page = m_tfWorkPlane.Page;
+                    var hole = new CircleOutline(m_tfDoc, centerPoint, convertToMeter * idfdh.Nodes[i].Diameter / 2);
+                    hole.Page = m_tfWorkPlane.Page;
                 }
             }
 
@@ -939,17 +939,17 @@ namespace BRDExporter
                     posDesignationData.Add(newPosized);
 
                     // Имя переменной с именем компонента в условой библиотеке компонентов
-                    FragmentVariableValue tfVariable = (fr.GetVariables()).Where(v => v.Name == Strings.IDS_NameVarName).FirstOrDefault();
-                    if (tfVariable != null)
+                    FragmentVariableValue nameVariable = (fr.GetVariables()).Where(v => v.Name == Strings.IDS_NameVarName).FirstOrDefault();
+                    if (nameVariable != null)
                     {
-                        tfVariable.TextValue = element.PartName ?? string.Empty;
+                        nameVariable.TextValue = element.PartName ?? string.Empty;
                     }
 
                     // Имя переменной с типом корпуса в условой библиотеке компонентов
-                    FragmentVariableValue tfVariable1 = (fr.GetVariables()).Where(v => v.Name == Strings.IDS_DescriptionVarName).FirstOrDefault();
-                    if (tfVariable1 != null)
+                    FragmentVariableValue descriptionVariable = (fr.GetVariables()).Where(v => v.Name == Strings.IDS_DescriptionVarName).FirstOrDefault();
+                    if (descriptionVariable != null)
                     {
-                        tfVariable1.TextValue = element.CaseName ?? string.Empty;
+                        descriptionVariable.TextValue = element.CaseName ?? string.Empty;
                     }
 
                     fr.IncludeInNewBom = IncludeInBom.SelfAndChildren;
@@ -1120,18 +1120,18 @@ namespace BRDExporter
             if (!m_dlg.bIsWork)
                 return true;
 
-            Document m_doc = Application.NewDocument(true);
+            Document fragmentDoc = Application.NewDocument(true);
 
-            m_doc.BeginChanges(Strings.IDS_CreateItem);
+            fragmentDoc.BeginChanges(Strings.IDS_CreateItem);
 
             // Добавленение переменной для поддержки работы объекта в новой библиотеке компонентов
-            var legacySymmetryVar = new Variable(m_doc, legacySymmetryVarName, 0.0);
+            var legacySymmetryVar = new Variable(fragmentDoc, legacySymmetryVarName, 0.0);
             legacySymmetryVar.External = true;
             legacySymmetryVar.Hidden = true;
 
             double radius;
-            var wrkPlane = new StandardWorkplane(m_doc, StandardWorkplane.StandardType.XOY);
-            m_doc.ApplyChanges();
+            var wrkPlane = new StandardWorkplane(fragmentDoc, StandardWorkplane.StandardType.XOY);
+            fragmentDoc.ApplyChanges();
 
             //Получаем материал для построения
             var fragmentMaterial = GetMaterialByName(BRDImport.Strings.IDS_MaterialBlueColor);
@@ -1141,7 +1141,7 @@ namespace BRDExporter
 
             // The last node is never placed at its own coordinates. The final segment always ends
             // on the first node, which keeps the contour closed.
-            nodeStartTmp = nodeStart = nodeEnd = new FreeNode(m_doc, convertToMeters * idfen.Nodes[0].x, convertToMeters * idfen.Nodes[0].y);
+            nodeStartTmp = nodeStart = nodeEnd = new FreeNode(fragmentDoc, convertToMeters * idfen.Nodes[0].x, convertToMeters * idfen.Nodes[0].y);
             nodeEnd.Page = wrkPlane.Page;
 
             for (int i = 1; i < idfen.Nodes.Length; i++)
@@ -1158,7 +1158,7 @@ namespace BRDExporter
                 }
                 else
                 {
-                    nodeEnd = new FreeNode(m_doc, convertToMeters * idfen.Nodes[i].x, convertToMeters * idfen.Nodes[i].y);
+                    nodeEnd = new FreeNode(fragmentDoc, convertToMeters * idfen.Nodes[i].x, convertToMeters * idfen.Nodes[i].y);
                 }
                 nodeEnd.Page = wrkPlane.Page;
 
@@ -1175,7 +1175,7 @@ namespace BRDExporter
                                        (secondA - secondB) * (secondA - secondB), 0.5);
 
                     //Полный круг
-                    obj = new CircleOutline(m_doc, nodeStartTmp, radius);
+                    obj = new CircleOutline(fragmentDoc, nodeStartTmp, radius);
                     obj.Page = wrkPlane.Page;
                 }
                 else
@@ -1193,11 +1193,11 @@ namespace BRDExporter
                         //Полукруг
                         if (idfen.Nodes[i].IncludeAngle == 180)
                         {
-                            obj = new TwoPointArcOutline(m_doc, nodeStartTmp, nodeEnd, radius);
+                            obj = new TwoPointArcOutline(fragmentDoc, nodeStartTmp, nodeEnd, radius);
                         }
                         else
                         {
-                            obj = new TwoPointArcOutline(m_doc, nodeEnd, nodeStartTmp, radius);
+                            obj = new TwoPointArcOutline(fragmentDoc, nodeEnd, nodeStartTmp, radius);
                         }
 
                         obj.Page = wrkPlane.Page;
@@ -1208,7 +1208,7 @@ namespace BRDExporter
                         // DrawContours. Both endpoints are the same nodes.
                         if (idfen.Nodes[i].IncludeAngle == 0 || Math.Abs(distanceR) < eps) //Прямая
                         {
-                            obj = new ConstructionOutline(m_doc, nodeEnd, nodeStartTmp);
+                            obj = new ConstructionOutline(fragmentDoc, nodeEnd, nodeStartTmp);
                             obj.Page = wrkPlane.Page;
                         }
                         else
@@ -1229,11 +1229,11 @@ namespace BRDExporter
                             }
                             if (angle > 0)
                             {
-                                obj = new TwoPointArcOutline(m_doc, nodeStartTmp, nodeEnd, radius);
+                                obj = new TwoPointArcOutline(fragmentDoc, nodeStartTmp, nodeEnd, radius);
                             }
                             else
                             {
-                                obj = new TwoPointArcOutline(m_doc, nodeEnd, nodeStartTmp, radius);
+                                obj = new TwoPointArcOutline(fragmentDoc, nodeEnd, nodeStartTmp, radius);
                             }
 
                             obj.Page = wrkPlane.Page;
@@ -1242,11 +1242,11 @@ namespace BRDExporter
                 }
             }
 
-            m_doc.ApplyChanges();
-            var profile1 = new SketchProfile(m_doc);
+            fragmentDoc.ApplyChanges();
+            var profile1 = new SketchProfile(fragmentDoc);
             profile1.WorkSurface = wrkPlane;
 
-            m_doc.ApplyChanges();
+            fragmentDoc.ApplyChanges();
 
             // A closed profile is extruded by the component height. With zero height it is sewn
             // into a sheet body instead. An open wire contour is still extruded.
@@ -1255,20 +1255,20 @@ namespace BRDExporter
                 // Создание выдавленного профиля
                 if (Math.Abs(idfen.Height) > eps)
                 {
-                    CreateExtrudeOper(m_doc, profile1.Geometry.SheetContour, fragmentMaterial, idfen.Height * convertToMeters);
+                    CreateExtrudeOper(fragmentDoc, profile1.Geometry.SheetContour, fragmentMaterial, idfen.Height * convertToMeters);
                 }
                 else //Генерация если высоты нет
                 {
-                    CreateSewOper(m_doc, profile1.Geometry.SheetContour, fragmentMaterial);
+                    CreateSewOper(fragmentDoc, profile1.Geometry.SheetContour, fragmentMaterial);
                 }
             }
             else if (profile1.Geometry.WireContour != null) //Генерация если есть сечение и указана высота
             {
-                CreateExtrudeOper(m_doc, profile1.Geometry.WireContour, fragmentMaterial, idfen.Height * convertToMeters);
+                CreateExtrudeOper(fragmentDoc, profile1.Geometry.WireContour, fragmentMaterial, idfen.Height * convertToMeters);
             }
 
             //Нужно для использования в модуле Получить 3D-модели
-            var varls = m_doc.GetVariables();
+            var varls = fragmentDoc.GetVariables();
             // Name and description variables are made external so the values DrawPlacement
             // assigns can reach the fragment.
             Variable nameVar = varls.Where(v => v.Name == Strings.IDS_NameVarName).FirstOrDefault();
@@ -1283,10 +1283,10 @@ namespace BRDExporter
                 typeVar.External = true;
             }
 
-            m_doc.EndChanges();
+            fragmentDoc.EndChanges();
             // sOutput must be a full file path, not a directory.
-            m_doc.SaveAs(sOutput); //Обязательно путь к файлу
-            m_doc.Close();
+            fragmentDoc.SaveAs(sOutput); //Обязательно путь к файлу
+            fragmentDoc.Close();
 
             return true;
         }
@@ -1602,24 +1602,23 @@ namespace BRDExporter
             m_dlg.OutText = Strings.IDS_CreateBoardDesignation;
 
             //Находим координаты для вывода названия
-            double xMin, xMax, yMin, yMax, eps, tmpY;
+            double xMin, xMax, yMin, yMax, xLeftmost, yLeftmost;
 
             xMax = xMin = idfo.Nodes[0].x;
             yMax = yMin = idfo.Nodes[0].y;
 
-            // This local eps shadows the class tolerance and holds the smallest X seen. tmpY keeps
-            // the Y of that leftmost point.
-            eps = xMax;
-            tmpY = yMax;
+            // xLeftmost holds the smallest X seen, and yLeftmost the Y of that leftmost point.
+            xLeftmost = xMax;
+            yLeftmost = yMax;
 
             for (int i = 1; i < idfo.Nodes.Length; i++)
             {
                 // Leftmost point, with ties broken toward the higher Y.
-                if ((eps >= idfo.Nodes[i].x && tmpY < idfo.Nodes[i].y) ||
-                    eps > idfo.Nodes[i].x)
+                if ((xLeftmost >= idfo.Nodes[i].x && yLeftmost < idfo.Nodes[i].y) ||
+                    xLeftmost > idfo.Nodes[i].x)
                 {
-                    eps = idfo.Nodes[i].x;
-                    tmpY = idfo.Nodes[i].y;
+                    xLeftmost = idfo.Nodes[i].x;
+                    yLeftmost = idfo.Nodes[i].y;
                 }
 
                 if (yMin > idfo.Nodes[i].y)
@@ -1652,7 +1651,7 @@ namespace BRDExporter
             node.Page = m_tfWorkPlane.Page;
             // The name is inset 1/20 of the width and height from the top-left corner. Example: an
             // outline spanning X 0..100 and Y 0..60 starts the text at (5, 57).
-            node.X = xMin * convertToMeter + (xMax - eps) / 20 * convertToMeter;
+            node.X = xMin * convertToMeter + (xMax - xLeftmost) / 20 * convertToMeter;
             node.Y = yMax * convertToMeter - (yMax - yMin) / 20 * convertToMeter;
 
             LineText text = new LineText(m_tfDoc);

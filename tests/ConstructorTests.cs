@@ -8,7 +8,7 @@ namespace BRDExporter.Tests
     {
         static IDFOutlineNode Node(int label, double x, double y, double angle = 0)
         {
-            return new IDFOutlineNode { LookLabel = label, x = x, y = y, IncludeAngle = angle };
+            return new IDFOutlineNode { LoopLabel = label, x = x, y = y, IncludeAngle = angle };
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace BRDExporter.Tests
             Assert.True(translator.GetOutline(header, out IDFBoardOutline outline));
             Assert.Equal(1.6, outline.Thickness);
             Assert.Equal(7, outline.Nodes.Length);
-            Assert.Equal(new[] { 1.0, 55.0, 30.0, 360.0 }, new[] { outline.Nodes[6].LookLabel, outline.Nodes[6].x, outline.Nodes[6].y, outline.Nodes[6].IncludeAngle });
+            Assert.Equal(new[] { 1.0, 55.0, 30.0, 360.0 }, new[] { outline.Nodes[6].LoopLabel, outline.Nodes[6].x, outline.Nodes[6].y, outline.Nodes[6].IncludeAngle });
 
             Assert.True(translator.GetRouteOutline(header, out IDFRouteOutline route));
             Assert.Equal(ElementOwner.Electrical, route.Owner);
