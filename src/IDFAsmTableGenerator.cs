@@ -190,7 +190,7 @@ namespace BRDExporter
 							idfat.Nodes[i].IsLibFounded = false;
 							idfat.Nodes[i].IsFounded = true;
 							idfat.Nodes[i].IsGenerated = false;
-							idfat.Nodes[i].Path = (string)FileList[0].Clone();
+							idfat.Nodes[i].Path = FileList[0];
 							idfat.Nodes[i].Configuration = "Default";
 							continue;
 						}
@@ -331,7 +331,7 @@ namespace BRDExporter
 								idfae.IsLibFounded = false;
 								idfae.IsFounded = true;
 								idfae.IsGenerated = false;
-								idfae.Path = (string)FileList[0].Clone();
+								idfae.Path = FileList[0];
 								idfae.Configuration = "Default";
 								myAL.Add(idfae);
 								idfat.Nodes = (IDFAssemblageElement[])myAL.ToArray(typeof(IDFAssemblageElement));

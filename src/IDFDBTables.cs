@@ -187,8 +187,7 @@ namespace BRDExporter
 			}
 			else
 			{
-				string conString = string.Format(conStr, m_sFileName);
-				myConnection.ConnectionString = conString;
+				myConnection.ConnectionString = string.Format(conStr, m_sFileName);
 			}
 			myConnection.Open();
 			myCommand = myConnection.CreateCommand();

@@ -119,7 +119,7 @@ namespace BRDExporter
                     {
                         m_fStream = new StreamReader(of.FileName);
                         // Set only after the reader opens, so on failure sFileName stays null.
-                        sFileName = (string)of.FileName.Clone();
+                        sFileName = of.FileName;
                     }
                     catch
                     {
@@ -177,7 +177,7 @@ namespace BRDExporter
                     try
                     {
                         m_fStream = new StreamReader(of.FileName);
-                        sFileName = (string)of.FileName.Clone();
+                        sFileName = of.FileName;
                     }
                     catch
                     {

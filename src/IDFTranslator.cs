@@ -979,7 +979,7 @@ namespace BRDExporter
             name = name.Replace("<", "_");
             name = name.Replace(">", "_");
             name = name.Replace("|", "_");
-            sRet = new String(name.ToCharArray());
+            sRet = name;
         }
 
         /// <summary>
@@ -1186,7 +1186,7 @@ namespace BRDExporter
                 // Each digit is weighted by its distance from the right end. For "42" this gives
                 // 2*1 + 4*10 = 42. A sign or any non-digit character is not rejected and adds its
                 // character-code offset from '0' instead.
-                iRet += (((int)c[i] - '0') * AlxIntPow(10, c.Length - 1 - i));
+                iRet += ((c[i] - '0') * AlxIntPow(10, c.Length - 1 - i));
             }
             return (iRet);
         }
