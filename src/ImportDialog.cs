@@ -1036,11 +1036,11 @@ namespace BRDExporter
                 // Bit mask of the checked drill types, one bit per row of the drill list in the
                 // order the rows were added: 1, 2, 4, 8 and 16. Example: the first and third rows
                 // checked give 1|4 = 5.
-                nMask = ((listView2.Items[0].Checked == true ? 1 : 0) |
-                        (listView2.Items[1].Checked == true ? 2 : 0) |
-                        (listView2.Items[2].Checked == true ? 4 : 0) |
-                        (listView2.Items[3].Checked == true ? 8 : 0) |
-                        (listView2.Items[4].Checked == true ? 16 : 0));
+                nMask = ((listView2.Items[0].Checked == true ? (int)HoleType.Pin : 0) |
+                        (listView2.Items[1].Checked == true ? (int)HoleType.Via : 0) |
+                        (listView2.Items[2].Checked == true ? (int)HoleType.Mounting : 0) |
+                        (listView2.Items[3].Checked == true ? (int)HoleType.Tooling : 0) |
+                        (listView2.Items[4].Checked == true ? (int)HoleType.UserDefined : 0));
 
                 if (nMask != 0)
                 {
@@ -1126,11 +1126,11 @@ namespace BRDExporter
 
                     // The same mask as the one built on import. If the rows of the drill list are
                     // reordered, both places must change together.
-                    nMask = ((listView2.Items[0].Checked == true ? 1 : 0) |
-                            (listView2.Items[1].Checked == true ? 2 : 0) |
-                            (listView2.Items[2].Checked == true ? 4 : 0) |
-                            (listView2.Items[3].Checked == true ? 8 : 0) |
-                            (listView2.Items[4].Checked == true ? 16 : 0));
+                    nMask = ((listView2.Items[0].Checked == true ? (int)HoleType.Pin : 0) |
+                            (listView2.Items[1].Checked == true ? (int)HoleType.Via : 0) |
+                            (listView2.Items[2].Checked == true ? (int)HoleType.Mounting : 0) |
+                            (listView2.Items[3].Checked == true ? (int)HoleType.Tooling : 0) |
+                            (listView2.Items[4].Checked == true ? (int)HoleType.UserDefined : 0));
 
                     if (nMask != 0)
                     {
