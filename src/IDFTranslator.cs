@@ -223,7 +223,6 @@ namespace BRDExporter
         public virtual bool GetOutline(IDFHeader idfh, out IDFBoardOutline idfo)
         {
 
-            ArrayList nodes = new ArrayList();
             idfo = new IDFBoardOutline();
             int nPosition;
 
@@ -271,7 +270,7 @@ namespace BRDExporter
                 return (false);
 
             //Обход внешнего очертания
-            IDFOutlineNode[] nodesArr; ;
+            IDFOutlineNode[] nodesArr;
             // Each outline section is read up to its own end tag.
             if (GetGeometryData(res, idfh.FileType == FileTypes.PANEL_FILE ? ".END_PANEL_OUTLINE" : ".END_BOARD_OUTLINE", out nodesArr))
             {
@@ -390,7 +389,6 @@ namespace BRDExporter
         /// <returns></returns>
         public bool GetPlaceKeepout(IDFHeader idfh, out IDFPlaceKeepout idfo)
         {
-            ArrayList nodes = new ArrayList();
             idfo = new IDFPlaceKeepout();
             int nPosition;
             // Keepouts are read only from board files. Panel and library files return false.
@@ -455,7 +453,6 @@ namespace BRDExporter
         public virtual bool GetRouteOutline(IDFHeader idfh, out IDFRouteOutline idfo)
         {
 
-            ArrayList nodes = new ArrayList();
             idfo = new IDFRouteOutline();
             int nPosition;
 
