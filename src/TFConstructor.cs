@@ -242,6 +242,7 @@ namespace BRDExporter
                             // A full circle ends on its own point on the circumference; any other
                             // last segment closes back onto the contour's first point.
                             nodeEnd = nodes[i].IncludeAngle == 360 ? new FreeNode(m_tfDoc, convertToMeters * nodes[i].x, convertToMeters * nodes[i].y) : nodeStart;
+                            nodeEnd.Page = workplane.Page;
 
                             // After the last node there is nothing to start, so a new contour is
                             // opened only when a following node exists.

@@ -32,6 +32,7 @@ namespace BRDExporter.Tests
                 Node(1, 50, 30), Node(1, 55, 30, 360));
 
             Assert.Contains(listing, l => l.EndsWith("CircleOutline Center=(50; 30) Radius=5 Page=#3"));
+            Assert.Contains(listing, l => l.EndsWith("FreeNode X=55 Y=30 Page=#3"));
             Assert.Equal(3, listing.Count(l => l.Contains("ConstructionOutline")));
         }
 
