@@ -181,9 +181,7 @@ namespace BRDExporter
 						sFilePatern = sFilePatern.Replace(@"/", "_");
 						sFilePatern = sFilePatern.Replace(@"\", "_");                               //Replace \ and / in TCE name to _
 
-						string[] FileList = new string[0];
-						// A folder that is missing, or a name that is no search pattern, finds no file.
-						try { FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); } catch { }
+						string[] FileList = FindModelFiles(sAsmPath, sFilePatern);
 						if (FileList.Length != 0)
 						{
 
@@ -323,9 +321,7 @@ namespace BRDExporter
 							sFilePatern = sFilePatern.Replace(@"/", "_");
 							sFilePatern = sFilePatern.Replace(@"\", "_");                               //Replace \ and / in TCE name to _
 
-							string[] FileList = new string[0];
-							// A folder that is missing, or a name that is no search pattern, finds no file.
-							try { FileList = Directory.GetFiles(sAsmPath, sFilePatern + ".grb"); } catch { }
+							string[] FileList = FindModelFiles(sAsmPath, sFilePatern);
 							if (FileList.Length != 0)
 							{
 								idfae.IsLibFounded = false;
@@ -389,5 +385,21 @@ namespace BRDExporter
 			return true;
 		}
 		#endregion Public Methods and Operators
+
+		/// <summary>
+		/// The part's model files in the folder. A folder that is missing, or a name that is no
+		/// search pattern, finds no file.
+		/// </summary>
+		private static string[] FindModelFiles(string sAsmPath, string sFilePatern)
+		{
+			try
+			{
+				return Directory.GetFiles(sAsmPath, sFilePatern + ".grb");
+			}
+			catch
+			{
+				return new string[0];
+			}
+		}
 	}
 }
