@@ -1444,6 +1444,17 @@ namespace BRDExporter
             }
         }
 
+        /// <summary>
+        /// The folder for the parts' models: the Electric library when the models are added to it,
+        /// else the output folder. Without the library the output folder serves, as in the folder
+        /// and library handlers.
+        /// </summary>
+        private string GetModelFolder()
+        {
+            string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
+            return (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+        }
+
         private void checkBox3_CheckedChanged(object sender, System.EventArgs e)
         {
             bGenElements = checkBox3.Checked;
@@ -1463,9 +1474,7 @@ namespace BRDExporter
                 textBox1.Text = "";
                 textBox2.Text = "";
             }
-            string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            // Without the library the output folder serves, as in the folder and library handlers.
-            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            string sPath = GetModelFolder();
             
             m_idfGenerator.CreateAsmTable(
                 sPath,
@@ -1496,8 +1505,7 @@ namespace BRDExporter
             textBox1.Text = "";
             textBox2.Text = "";
 
-            string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            string sPath = GetModelFolder();
             m_idfGenerator.CreateAsmTable(
                 sPath,
                 checkBox6.Checked,
@@ -1528,8 +1536,7 @@ namespace BRDExporter
         private void radioButton1_CheckedChanged(object sender, System.EventArgs e)
         {
             bPartName = radioButton1.Checked;
-            string sLibraryPath = m_idfDbTables.GetLibraryPath("Electric");
-            string sPath = (checkBox4.Checked == true && !String.IsNullOrEmpty(sLibraryPath)) ? (sLibraryPath.Remove(sLibraryPath.Length - 1, 1)) : (textBox3.Text);
+            string sPath = GetModelFolder();
             
             // Построение AsmTable
             m_idfAsmTable = null;
